@@ -1,0 +1,43 @@
+namespace Vss2Svn.Properties {
+  
+  
+  [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
+  [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+  [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+  internal class Resources {
+    
+    private static global::System.Resources.ResourceManager resourceMan;
+    
+    private static global::System.Globalization.CultureInfo resourceCulture;
+    
+    internal Resources() {
+    }
+    
+    internal static global::System.Resources.ResourceManager ResourceManager {
+      get {
+        if ( object.ReferenceEquals( resourceMan, null ) ) {
+          resourceMan = new global::System.Resources.ResourceManager( "Vss2Svn.Properties.Resources", typeof( Resources ).Assembly );
+        }
+        return resourceMan;
+      }
+    }
+    
+    internal static global::System.Globalization.CultureInfo Culture {
+      get {
+        return resourceCulture;
+      }
+      set {
+        resourceCulture = value;
+      }
+    }
+    
+    /// <summary>
+    ///   Looks up the licence text, an RTF document.
+    /// </summary>
+    internal static string gpl_3_0 {
+      get {
+        return ResourceManager.GetString( "gpl_3_0", resourceCulture );
+      }
+    }
+  }
+}

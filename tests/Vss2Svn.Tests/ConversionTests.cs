@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using SharpSvn;
+using Vss2Svn.Classes.SVN;
+using Vss2Svn.Classes.VSS;
+using Xunit;
+
+namespace Vss2Svn.Tests {
+    /// <summary>
+    /// The two halves of a conversion: reading the SourceSafe history and writing to Subversion.
+    /// </summary>
+    public class ConversionTests : IDisposable {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "vss2svn-" + Guid.NewGuid().ToString("N"));
+
+        public ConversionTests() {
+            Directory.CreateDirectory(_root);
+        }
+
+        public void Dispose() {
+            Directory.Delete(_root, true);
+        }
+
+        private void WriteVersion(string vssFolder, string spec, int number, string date, string user, string action, string comment) {
+            File.AppendAllText(Path.Combine(vssFolder, "versions.txt"), String.Join("\t", spec, number, date, user, action, comment) + "\n");
+            if (!action.StartsWith("Labeled")) {
+                var content = Path.Combine(vssFolder, "data", spec.Substring(2), number.ToString());
+                Directory.CreateDirectory(Path.GetDirectoryName(content));
+                File.WriteAllText(content, spec + " v" + number);
+            }
+        }
+
+        private static string Run(string fileName, string arguments) {
+            var process = Process.Start(new ProcessStartInfo(fileName, arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+            var output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.Equal(0, process.ExitCode);
+            return output;
+        }
+
+        [Fact]
+        public void VssDatabaseHandsOutCommentGroupsOldestFirstUntilAllVersionsAreGot() {
+            var vssFolder = Path.Combine(_root, "vss");
+            var workingFolder = Path.Combine(_root, "work");
+            Directory.CreateDirectory(vssFolder);
+            Directory.CreateDirectory(workingFolder);
+            File.WriteAllText(Path.Combine(vssFolder, "srcsafe.ini"), "");
+            WriteVersion(vssFolder, "$/ProjA/a.txt", 1, "2020-01-01T10:00:00", "alice", "Created", "first");
+            WriteVersion(vssFolder, "$/ProjA/a.txt", 2, "2020-01-03T10:00:00", "bob", "Checked in", "Fix");
+            WriteVersion(vssFolder, "$/ProjA/a.txt", 3, "2020-01-04T10:00:00", "bob", "Labeled v1", "");
+            WriteVersion(vssFolder, "$/ProjA/Sub/b.txt", 1, "2020-01-01T12:00:00", "alice", "Created", "first");
+            WriteVersion(vssFolder, "$/ProjA/Sub/b.txt", 2, "2020-01-02T10:00:00", "bob", "Checked in", "FIX");
+            // Earlier than a.txt's "Fix" but later than the average of the two "fix" versions.
+            WriteVersion(vssFolder, "$/ProjB/c.txt", 1, "2020-01-03T00:00:00", "carol", "Created", "");
+
+            var database = VssDatabase.Connect(workingFolder, Path.Combine(vssFolder, "srcsafe.ini"), "alice", "");
+            database.LoadFullTree();
+            Assert.Equal(3, database.FilesCount);
+            Assert.Equal(5, database.VersionCount);
+
+            Assert.Equal(workingFolder, database.CreateDirectoryStructure());
+            Assert.True(Directory.Exists(Path.Combine(workingFolder, "ProjA", "Sub")));
+            Assert.True(Directory.Exists(Path.Combine(workingFolder, "ProjB")));
+
+            var groups = new List<string>();
+            while (database.AnyVersionToCommit) {
+                var comment = database.CommentToCommit;
+                var files = comment.Get();
+                groups.Add(comment.Comment.ToLower() + ": " + String.Join(", ", files.Select(n => File.ReadAllText(n)).OrderBy(n => n)));
+                Assert.True(groups.Count <= 3);
+            }
+            Assert.Equal(new[] {
+                "first: $/ProjA/a.txt v1, $/ProjA/Sub/b.txt v1",
+                "fix: $/ProjA/a.txt v2, $/ProjA/Sub/b.txt v2",
+                "comment missing: $/ProjB/c.txt v1" }, groups);
+        }
+
+        [Fact]
+        public void SvnDatabaseImportsCommitsAndRewritesAuthorAndDate() {
+            var repository = Path.Combine(_root, "repo");
+            Run("svnadmin", "create \"" + repository + "\"");
+            var hook = Path.Combine(repository, "hooks", "pre-revprop-change");
+            File.WriteAllText(hook, "#!/bin/sh\nexit 0\n");
+            Run("chmod", "+x \"" + hook + "\"");
+            var url = new Uri(repository).AbsoluteUri;
+
+            var workingFolder = Path.Combine(_root, "work");
+            Directory.CreateDirectory(Path.Combine(workingFolder, "Proj A"));
+            var database = SvnDatabase.Connect(url, "", "");
+            Assert.Equal(1, database.ImportFolder(workingFolder, "Initial folder structure").Revision);
+
+            var file = Path.Combine(workingFolder, "Proj A", "a.txt");
+            File.WriteAllText(file, "content");
+            database.AddFile(file);
+            var message = "say \"hello\"\nsecond line";
+            var result = database.Commit(new[] { file }, message);
+            Assert.Equal(2, result.Revision);
+
+            var fileUri = database.GetUri(file);
+            Assert.Equal(url + "/Proj%20A/a.txt", fileUri.AbsoluteUri);
+            database.SetRevisionProperty(fileUri, result.Revision, SvnPropertyNames.SvnAuthor, "alice");
+            database.SetRevisionProperty(fileUri, result.Revision, SvnPropertyNames.SvnDate, "2020-01-01T10:00:00.0000000Z");
+
+            var log = Run("svn", "log --xml -r 2 " + url);
+            Assert.Contains("<author>alice</author>", log);
+            Assert.Contains("<date>2020-01-01T10:00:00.0000000Z</date>", log);
+            Assert.Contains("<msg>say \"hello\"\nsecond line</msg>", log);
+            Assert.Null(database.Commit(new[] { file }, "nothing changed"));
+        }
+    }
+}
