@@ -116,10 +116,11 @@ namespace SourceSafeTypeLib {
                select new VSSItem( _database, this, prefix + g.Key, g.Any( m => m.Contains( "/" ) ), 0 ) ).ToList();
     }
     /// <summary>
-    /// Writes this version's content to Local, replacing the file there.
+    /// Writes this version's content to Local, replacing the file there; the file gets the current
+    /// time, so Subversion sees it changed.
     /// </summary>
     public void Get( ref string Local, int iFlags ) {
-      File.Copy( _database.ContentPath( _spec, _versionNumber ), Local, true );
+      File.WriteAllBytes( Local, File.ReadAllBytes( _database.ContentPath( _spec, _versionNumber ) ) );
     }
   }
 

@@ -78,7 +78,7 @@ namespace Vss2Svn.Tests {
         }
 
         [Fact]
-        public void SvnDatabaseImportsCommitsAndRewritesAuthorAndDate() {
+        public void ConversionCommitsEachVersionWithItsAuthorAndDate() {
             var repository = Path.Combine(_root, "repo");
             Run("svnadmin", "create \"" + repository + "\"");
             var hook = Path.Combine(repository, "hooks", "pre-revprop-change");
@@ -86,28 +86,41 @@ namespace Vss2Svn.Tests {
             Run("chmod", "+x \"" + hook + "\"");
             var url = new Uri(repository).AbsoluteUri;
 
+            var vssFolder = Path.Combine(_root, "vss");
             var workingFolder = Path.Combine(_root, "work");
-            Directory.CreateDirectory(Path.Combine(workingFolder, "Proj A"));
-            var database = SvnDatabase.Connect(url, "", "");
-            Assert.Equal(1, database.ImportFolder(workingFolder, "Initial folder structure").Revision);
+            Directory.CreateDirectory(vssFolder);
+            Directory.CreateDirectory(workingFolder);
+            File.WriteAllText(Path.Combine(vssFolder, "srcsafe.ini"), "");
+            WriteVersion(vssFolder, "$/Proj A/a.txt", 1, "2020-01-01T10:00:00", "alice", "Created", "say \"hello\"");
+            WriteVersion(vssFolder, "$/Proj A/a.txt", 2, "2020-01-02T10:00:00", "bob", "Checked in", "second");
 
-            var file = Path.Combine(workingFolder, "Proj A", "a.txt");
-            File.WriteAllText(file, "content");
-            database.AddFile(file);
-            var message = "say \"hello\"\nsecond line";
-            var result = database.Commit(new[] { file }, message);
-            Assert.Equal(2, result.Revision);
+            // The same calls, in the same order, as the view model's conversion.
+            var vssDatabase = VssDatabase.Connect(workingFolder, Path.Combine(vssFolder, "srcsafe.ini"), "alice", "");
+            var svnDatabase = SvnDatabase.Connect(url, "", "");
+            vssDatabase.LoadFullTree();
+            Assert.Equal(1, svnDatabase.ImportFolder(vssDatabase.CreateDirectoryStructure(), "Initial folder structure").Revision);
+            var revisions = new List<long>();
+            while (vssDatabase.AnyVersionToCommit) {
+                var comment = vssDatabase.CommentToCommit;
+                var files = comment.Get();
+                foreach (var path in files) if (comment[path].VssVersionNumber == 1) svnDatabase.AddFile(path);
+                var result = svnDatabase.Commit(files, comment.Comment);
+                revisions.Add(result.Revision);
+                foreach (var path in files) {
+                    var svnUri = svnDatabase.GetUri(path);
+                    Assert.Equal(url + "/Proj%20A/a.txt", svnUri.AbsoluteUri);
+                    svnDatabase.SetRevisionProperty(svnUri, result.Revision, SvnPropertyNames.SvnAuthor, comment[path].VssVersionUsername);
+                    svnDatabase.SetRevisionProperty(svnUri, result.Revision, SvnPropertyNames.SvnDate, comment[path].SvnVersionDate);
+                }
+            }
+            Assert.Equal(new long[] { 2, 3 }, revisions);
+            Assert.Null(svnDatabase.Commit(new[] { Path.Combine(workingFolder, "Proj A", "a.txt") }, "nothing changed"));
 
-            var fileUri = database.GetUri(file);
-            Assert.Equal(url + "/Proj%20A/a.txt", fileUri.AbsoluteUri);
-            database.SetRevisionProperty(fileUri, result.Revision, SvnPropertyNames.SvnAuthor, "alice");
-            database.SetRevisionProperty(fileUri, result.Revision, SvnPropertyNames.SvnDate, "2020-01-01T10:00:00.0000000Z");
-
-            var log = Run("svn", "log --xml -r 2 " + url);
-            Assert.Contains("<author>alice</author>", log);
-            Assert.Contains("<date>2020-01-01T10:00:00.0000000Z</date>", log);
-            Assert.Contains("<msg>say \"hello\"\nsecond line</msg>", log);
-            Assert.Null(database.Commit(new[] { file }, "nothing changed"));
+            var log = Run("svn", "log --xml " + url);
+            Assert.Contains("<author>alice</author>\n<date>" + new DateTime(2020, 1, 1, 10, 0, 0).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss"), log);
+            Assert.Contains("<author>bob</author>\n<date>" + new DateTime(2020, 1, 2, 10, 0, 0).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss"), log);
+            Assert.Contains("<msg>say \"hello\"</msg>", log);
+            Assert.Equal("$/Proj A/a.txt v2", Run("svn", "cat " + url + "/Proj%20A/a.txt"));
         }
     }
 }
