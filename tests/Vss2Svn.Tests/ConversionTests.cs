@@ -15,18 +15,25 @@ namespace Vss2Svn.Tests {
     public class ConversionTests : IDisposable {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "vss2svn-" + Guid.NewGuid().ToString("N"));
 
+        private readonly string _vssFolder;
+        private readonly string _workingFolder;
+
         public ConversionTests() {
-            Directory.CreateDirectory(_root);
+            _vssFolder = Path.Combine(_root, "vss");
+            _workingFolder = Path.Combine(_root, "work");
+            Directory.CreateDirectory(_vssFolder);
+            Directory.CreateDirectory(_workingFolder);
+            File.WriteAllText(Path.Combine(_vssFolder, "srcsafe.ini"), "");
         }
 
         public void Dispose() {
             Directory.Delete(_root, true);
         }
 
-        private void WriteVersion(string vssFolder, string spec, int number, string date, string user, string action, string comment) {
-            File.AppendAllText(Path.Combine(vssFolder, "versions.txt"), String.Join("\t", spec, number, date, user, action, comment) + "\n");
+        private void WriteVersion(string spec, int number, string date, string user, string action, string comment) {
+            File.AppendAllText(Path.Combine(_vssFolder, "versions.txt"), String.Join("\t", spec, number, date, user, action, comment) + "\n");
             if (!action.StartsWith("Labeled")) {
-                var content = Path.Combine(vssFolder, "data", spec.Substring(2), number.ToString());
+                var content = Path.Combine(_vssFolder, "data", spec.Substring(2), number.ToString());
                 Directory.CreateDirectory(Path.GetDirectoryName(content));
                 File.WriteAllText(content, spec + " v" + number);
             }
@@ -42,27 +49,22 @@ namespace Vss2Svn.Tests {
 
         [Fact]
         public void VssDatabaseHandsOutCommentGroupsOldestFirstUntilAllVersionsAreGot() {
-            var vssFolder = Path.Combine(_root, "vss");
-            var workingFolder = Path.Combine(_root, "work");
-            Directory.CreateDirectory(vssFolder);
-            Directory.CreateDirectory(workingFolder);
-            File.WriteAllText(Path.Combine(vssFolder, "srcsafe.ini"), "");
-            WriteVersion(vssFolder, "$/ProjA/a.txt", 1, "2020-01-01T10:00:00", "alice", "Created", "first");
-            WriteVersion(vssFolder, "$/ProjA/a.txt", 2, "2020-01-03T10:00:00", "bob", "Checked in", "Fix");
-            WriteVersion(vssFolder, "$/ProjA/a.txt", 3, "2020-01-04T10:00:00", "bob", "Labeled v1", "");
-            WriteVersion(vssFolder, "$/ProjA/Sub/b.txt", 1, "2020-01-01T12:00:00", "alice", "Created", "first");
-            WriteVersion(vssFolder, "$/ProjA/Sub/b.txt", 2, "2020-01-02T10:00:00", "bob", "Checked in", "FIX");
+            WriteVersion("$/ProjA/a.txt", 1, "2020-01-01T10:00:00", "alice", "Created", "first");
+            WriteVersion("$/ProjA/a.txt", 2, "2020-01-03T10:00:00", "bob", "Checked in", "Fix");
+            WriteVersion("$/ProjA/a.txt", 3, "2020-01-04T10:00:00", "bob", "Labeled v1", "");
+            WriteVersion("$/ProjA/Sub/b.txt", 1, "2020-01-01T12:00:00", "alice", "Created", "first");
+            WriteVersion("$/ProjA/Sub/b.txt", 2, "2020-01-02T10:00:00", "bob", "Checked in", "FIX");
             // Earlier than a.txt's "Fix" but later than the average of the two "fix" versions.
-            WriteVersion(vssFolder, "$/ProjB/c.txt", 1, "2020-01-03T00:00:00", "carol", "Created", "");
+            WriteVersion("$/ProjB/c.txt", 1, "2020-01-03T00:00:00", "carol", "Created", "");
 
-            var database = VssDatabase.Connect(workingFolder, Path.Combine(vssFolder, "srcsafe.ini"), "alice", "");
+            var database = VssDatabase.Connect(_workingFolder, Path.Combine(_vssFolder, "srcsafe.ini"), "alice", "");
             database.LoadFullTree();
             Assert.Equal(3, database.FilesCount);
             Assert.Equal(5, database.VersionCount);
 
-            Assert.Equal(workingFolder, database.CreateDirectoryStructure());
-            Assert.True(Directory.Exists(Path.Combine(workingFolder, "ProjA", "Sub")));
-            Assert.True(Directory.Exists(Path.Combine(workingFolder, "ProjB")));
+            Assert.Equal(_workingFolder, database.CreateDirectoryStructure());
+            Assert.True(Directory.Exists(Path.Combine(_workingFolder, "ProjA", "Sub")));
+            Assert.True(Directory.Exists(Path.Combine(_workingFolder, "ProjB")));
 
             var groups = new List<string>();
             while (database.AnyVersionToCommit) {
@@ -86,16 +88,11 @@ namespace Vss2Svn.Tests {
             Run("chmod", "+x \"" + hook + "\"");
             var url = new Uri(repository).AbsoluteUri;
 
-            var vssFolder = Path.Combine(_root, "vss");
-            var workingFolder = Path.Combine(_root, "work");
-            Directory.CreateDirectory(vssFolder);
-            Directory.CreateDirectory(workingFolder);
-            File.WriteAllText(Path.Combine(vssFolder, "srcsafe.ini"), "");
-            WriteVersion(vssFolder, "$/Proj A/a.txt", 1, "2020-01-01T10:00:00", "alice", "Created", "say \"hello\"");
-            WriteVersion(vssFolder, "$/Proj A/a.txt", 2, "2020-01-02T10:00:00", "bob", "Checked in", "second");
+            WriteVersion("$/Proj A/a.txt", 1, "2020-01-01T10:00:00", "alice", "Created", "say \"hello\"");
+            WriteVersion("$/Proj A/a.txt", 2, "2020-01-02T10:00:00", "bob", "Checked in", "second");
 
             // The same calls, in the same order, as the view model's conversion.
-            var vssDatabase = VssDatabase.Connect(workingFolder, Path.Combine(vssFolder, "srcsafe.ini"), "alice", "");
+            var vssDatabase = VssDatabase.Connect(_workingFolder, Path.Combine(_vssFolder, "srcsafe.ini"), "alice", "");
             var svnDatabase = SvnDatabase.Connect(url, "", "");
             vssDatabase.LoadFullTree();
             Assert.Equal(1, svnDatabase.ImportFolder(vssDatabase.CreateDirectoryStructure(), "Initial folder structure").Revision);
@@ -114,7 +111,7 @@ namespace Vss2Svn.Tests {
                 }
             }
             Assert.Equal(new long[] { 2, 3 }, revisions);
-            Assert.Null(svnDatabase.Commit(new[] { Path.Combine(workingFolder, "Proj A", "a.txt") }, "nothing changed"));
+            Assert.Null(svnDatabase.Commit(new[] { Path.Combine(_workingFolder, "Proj A", "a.txt") }, "nothing changed"));
 
             var log = Run("svn", "log --xml " + url);
             Assert.Contains("<author>alice</author>\n<date>" + new DateTime(2020, 1, 1, 10, 0, 0).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss"), log);
