@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Text.RegularExpressions;
 
 namespace SharpSvn {
@@ -65,10 +66,17 @@ namespace SharpSvn {
       return true;
     }
     /// <summary>
-    /// Commits the paths; the result is null when nothing was committed.
+    /// Commits the paths, listed in a file so that any number fits; the result is null when nothing
+    /// was committed.
     /// </summary>
     public bool Commit( ICollection<string> paths, SvnCommitArgs args, out SvnCommitResult result ) {
-      result = ToCommitResult( RunWithFile( args.LogMessage, new[] { "commit", "--depth", Depth( args.Depth ) }.Concat( paths.Select( Quote ) ).ToArray() ) );
+      var targets = Path.GetTempFileName();
+      try {
+        File.WriteAllBytes( targets, Encoding.Default.GetBytes( String.Join( Environment.NewLine, paths ) ) );
+        result = ToCommitResult( RunWithFile( args.LogMessage, "commit", "--depth", Depth( args.Depth ), "--targets", Quote( targets ) ) );
+      } finally {
+        File.Delete( targets );
+      }
       return true;
     }
     public bool Add( string path ) {
