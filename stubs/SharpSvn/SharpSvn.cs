@@ -70,13 +70,8 @@ namespace SharpSvn {
     /// was committed.
     /// </summary>
     public bool Commit( ICollection<string> paths, SvnCommitArgs args, out SvnCommitResult result ) {
-      var targets = Path.GetTempFileName();
-      try {
-        File.WriteAllBytes( targets, Encoding.Default.GetBytes( String.Join( Environment.NewLine, paths ) ) );
-        result = ToCommitResult( RunWithFile( args.LogMessage, "commit", "--depth", Depth( args.Depth ), "--targets", Quote( targets ) ) );
-      } finally {
-        File.Delete( targets );
-      }
+      result = ToCommitResult( WithFile( Encoding.Default.GetBytes( String.Join( Environment.NewLine, paths ) ),
+        targets => RunWithFile( args.LogMessage, "commit", "--depth", Depth( args.Depth ), "--targets", Quote( targets ) ) ) );
       return true;
     }
     public bool Add( string path ) {
@@ -106,10 +101,17 @@ namespace SharpSvn {
     /// and line breaks arrive intact.
     /// </summary>
     private string RunWithFile( string text, params string[] arguments ) {
+      return WithFile( Encoding.UTF8.GetBytes( text ?? String.Empty ),
+        fileName => Run( arguments.Concat( new[] { "--encoding", "UTF-8", "-F", Quote( fileName ) } ).ToArray() ) );
+    }
+    /// <summary>
+    /// Hands a temporary file holding the content to use, and deletes it afterwards.
+    /// </summary>
+    private static string WithFile( byte[] content, Func<string, string> use ) {
       var fileName = Path.GetTempFileName();
       try {
-        File.WriteAllText( fileName, text ?? String.Empty );
-        return Run( arguments.Concat( new[] { "--encoding", "UTF-8", "-F", Quote( fileName ) } ).ToArray() );
+        File.WriteAllBytes( fileName, content );
+        return use( fileName );
       } finally {
         File.Delete( fileName );
       }
