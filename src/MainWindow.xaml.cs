@@ -40,7 +40,8 @@ namespace Vss2Svn {
     }
 
     private void mClose_Click( object sender, RoutedEventArgs e ) {
-      Application.Current.Shutdown();
+      // Closing the window, unlike a shutdown, lets Window_Closing ask first and save.
+      this.Close();
     }
   }
 }

@@ -131,11 +131,14 @@ namespace Vss2Svn.Classes {
                 lock (_busyLock) return _isBusy;
             }
             set {
-                // The read and the write take the lock separately, so two callers setting true
-                // together can both pass the check; only a repeat set of true on an already busy
-                // instance throws.
-                if (IsBusy != value) {
-                    lock (_busyLock) _isBusy = value;
+                // The check and the write share one lock, so of two callers setting true together
+                // only the first passes; the change is announced outside the lock.
+                Boolean changed;
+                lock (_busyLock) {
+                    changed = _isBusy != value;
+                    _isBusy = value;
+                }
+                if (changed) {
                     OnPropertyChanged("IsBusy");
                 } else {
                     // Setting true while already busy throws, which is how a second conversion
@@ -258,6 +261,8 @@ namespace Vss2Svn.Classes {
         /// marshalled through the dispatcher.
         /// </summary>
         private void DoConvert(object parameter) {
+            // A conversion not yet finished keeps its task and token, so it can still be cancelled.
+            if (_convertTask != null && !_convertTask.IsCompleted) return;
             _cancellationTokenSource = new CancellationTokenSource();
             _cancellationToken = _cancellationTokenSource.Token;
 

@@ -5,7 +5,7 @@
 //                           version number, date yyyy-MM-ddTHH:mm:ss (local time), user, action
 //                           (Checked in, Created, Labeled v1, ...) and comment (may be empty);
 //   data/<spec>/<number>    each version's content, the spec without its leading $/ (labels have
-//                           none).
+//                           none; a version without it is one that can no longer be got).
 // Projects are the folders the specs imply. User and password are not checked.
 using System;
 using System.Collections;
@@ -117,10 +117,12 @@ namespace SourceSafeTypeLib {
     }
     /// <summary>
     /// Writes this version's content to Local, replacing the file there; the file gets the current
-    /// time, so Subversion sees it changed.
+    /// time, so Subversion sees it changed. A version without content writes nothing.
     /// </summary>
     public void Get( ref string Local, int iFlags ) {
-      File.WriteAllBytes( Local, File.ReadAllBytes( _database.ContentPath( _spec, _versionNumber ) ) );
+      var content = _database.ContentPath( _spec, _versionNumber );
+      if ( File.Exists( content ) )
+        File.WriteAllBytes( Local, File.ReadAllBytes( content ) );
     }
   }
 

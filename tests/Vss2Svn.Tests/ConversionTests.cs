@@ -56,11 +56,14 @@ namespace Vss2Svn.Tests {
             WriteVersion("$/ProjA/Sub/b.txt", 2, "2020-01-02T10:00:00", "bob", "Checked in", "FIX");
             // Earlier than a.txt's "Fix" but later than the average of the two "fix" versions.
             WriteVersion("$/ProjB/c.txt", 1, "2020-01-03T00:00:00", "carol", "Created", "");
+            // A version whose get leaves no file is passed over, not picked again.
+            WriteVersion("$/ProjB/d.txt", 1, "2020-01-05T00:00:00", "carol", "Created", "gone");
+            File.Delete(Path.Combine(_vssFolder, "data", "ProjB", "d.txt", "1"));
 
             var database = VssDatabase.Connect(_workingFolder, Path.Combine(_vssFolder, "srcsafe.ini"), "alice", "");
             database.LoadFullTree();
-            Assert.Equal(3, database.FilesCount);
-            Assert.Equal(5, database.VersionCount);
+            Assert.Equal(4, database.FilesCount);
+            Assert.Equal(6, database.VersionCount);
 
             Assert.Equal(_workingFolder, database.CreateDirectoryStructure());
             Assert.True(Directory.Exists(Path.Combine(_workingFolder, "ProjA", "Sub")));
@@ -71,12 +74,13 @@ namespace Vss2Svn.Tests {
                 var comment = database.CommentToCommit;
                 var files = comment.Get();
                 groups.Add(comment.Comment.ToLower() + ": " + String.Join(", ", files.Select(n => File.ReadAllText(n)).OrderBy(n => n)));
-                Assert.True(groups.Count <= 3);
+                Assert.True(groups.Count <= 4);
             }
             Assert.Equal(new[] {
                 "first: $/ProjA/a.txt v1, $/ProjA/Sub/b.txt v1",
                 "fix: $/ProjA/a.txt v2, $/ProjA/Sub/b.txt v2",
-                "comment missing: $/ProjB/c.txt v1" }, groups);
+                "comment missing: $/ProjB/c.txt v1",
+                "gone: " }, groups);
         }
 
         [Fact]

@@ -251,7 +251,7 @@ namespace Vss2Svn.Classes.VSS {
     }
     /// <summary>
     /// Fetches the files once and caches the list; only a file present on disk after the get is
-    /// committed, and only then does its owner advance to the next version. Add throws if two
+    /// committed, and every owner advances to its next version either way. Add throws if two
     /// versions land on the same name ignoring case.
     /// </summary>
     public string[] Get() {
@@ -261,8 +261,8 @@ namespace Vss2Svn.Classes.VSS {
           var fileName = fileVersion.Save();
           if ( File.Exists( fileName ) ) {
             _filesToCommit.Add( fileName, fileVersion );
-            fileVersion.Parent.NextVersion();
           }
+          fileVersion.Parent.NextVersion();
         }
         _needToGet = false;
       }
