@@ -346,13 +346,13 @@ namespace Vss2Svn.Classes {
 
                                             // commit changes
                                             try {
-                                                var commitResults = svnDatabase.Commit(files, commitComment.Comment);
+                                                var svnCommitResult = svnDatabase.Commit(files, commitComment.Comment);
                                                 // Commit can return null, for example when nothing
                                                 // changed, and then no revision is recorded and
                                                 // author and date are not rewritten.
-                                                if (commitResults != null) {
-                                                    commitResult.Revision = commitResults.Revision;
-                                                    LogMessage("revision: {0}", commitResults.Revision);
+                                                if (svnCommitResult != null) {
+                                                    commitResult.Revision = svnCommitResult.Revision;
+                                                    LogMessage("revision: {0}", svnCommitResult.Revision);
                                                 }
 
                                                 foreach (var path in files) {
@@ -364,10 +364,10 @@ namespace Vss2Svn.Classes {
                                                         var svnUri = svnDatabase.GetUri(path);
                                                         if (svnUri != null) {
                                                             commitResultFile.SvnUrl = svnUri.ToString();
-                                                            if (commitResults != null) {
+                                                            if (svnCommitResult != null) {
                                                                 // update author and timestamp                                  
-                                                                svnDatabase.SetRevisionProperty(svnUri, commitResults.Revision, SvnPropertyNames.SvnAuthor, version.VssVersionUsername);
-                                                                svnDatabase.SetRevisionProperty(svnUri, commitResults.Revision, SvnPropertyNames.SvnDate, version.SvnVersionDate);
+                                                                svnDatabase.SetRevisionProperty(svnUri, svnCommitResult.Revision, SvnPropertyNames.SvnAuthor, version.VssVersionUsername);
+                                                                svnDatabase.SetRevisionProperty(svnUri, svnCommitResult.Revision, SvnPropertyNames.SvnDate, version.SvnVersionDate);
                                                             }
                                                         }
                                                         commitResult.Files.Add(commitResultFile);

@@ -21,8 +21,8 @@ namespace Vss2Svn.Classes.VSS {
     private bool _fullTreeLoaded = false;
     private int _versionCount;
 
-    public static VssDatabase Connect( string workingFolder, string path, string userName, string passord ) {
-      var database = new VssDatabase( workingFolder, path, userName, passord );
+    public static VssDatabase Connect( string workingFolder, string path, string userName, string password ) {
+      var database = new VssDatabase( workingFolder, path, userName, password );
       database.Connect();
       return database;
     }
