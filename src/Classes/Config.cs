@@ -2,16 +2,10 @@ using System.Runtime.Serialization;
 
 namespace Vss2Svn.Classes {
     /// <summary>
-    /// SVN URL
-    /// SVN Username
-    /// VSS Path
-    /// VSS Username
+    /// Saved connection settings; passwords are left out on purpose so they are never stored.
     /// </summary>
     [DataContract]
     public class Config {
-        /// <summary>
-        /// Saved connection settings; passwords are left out on purpose so they are never stored.
-        /// </summary>
         private string _workingFolder;
         private string _svnUrl;
         private string _svnUsername;
